@@ -24,7 +24,7 @@ namespace Push
 	/// </summary>
 	public class Push
 	{
-		private const string DEFAULT_LOG_FILE_NAME = " PushLog.txt";		
+		private const string DEFAULT_LOG_FILE_NAME = "PushLog.txt";		
 		private const int	MILLISECONDS_PER_SECOND = 1000;
 		private const int	WAIT_FOR_FREE_THREAD = 100;
 		private PushTask	m_currTask;
@@ -162,10 +162,9 @@ namespace Push
 			}
 			try
 			{
-				// FilePath and FileName are joined with no separator, so FilePath needs a trailing
-				// separator. Any earlier log is kept as ".bak" and then removed, and failures are
+				// Any earlier log is kept as ".bak" and then removed, and failures are
 				// ignored so a first run with no log still starts.
-				String strLogFile = Log.FilePath+Log.FileName;
+				String strLogFile = Path.Combine(Log.FilePath, Log.FileName);
 				// Backup the old file.
 				File.Copy(strLogFile, strLogFile+".bak", true);
 				File.Delete(strLogFile);
@@ -283,15 +282,11 @@ namespace Push
 						if (Task.PackageSource.Length > 0)
 						{
 							string[] newPackageSource;
-							newPackageSource = new string[Task.PackageSource.Length];
-							// This assigns the existing array reference, so the array allocated
-							// just before is discarded and the array length does not grow.
-							newPackageSource = Task.PackageSource;
+							newPackageSource = new string[Task.PackageSource.Length + 1];
+							Task.PackageSource.CopyTo(newPackageSource, 0);
 
-							Task.PackageSource = new string[Task.PackageSource.Length + 1];
 							Task.PackageSource = newPackageSource;
-							// Writes to the last slot of the existing array, replacing whatever
-							// entry was in that slot.
+							// The generated file goes into the new last slot.
 							Task.PackageSource[Task.PackageSource.Length-1] = fullGeneratedFileName;
 						}
 
@@ -375,6 +370,7 @@ namespace Push
 					// Wait for thread to finish before
 					// moving to the next group.
 					Thread.Sleep(Task.GroupPushInterval);
+					iGroupCount++;
 				}
 
 				// Only the last started machine is waited for, in one-second slices; earlier
@@ -604,7 +600,7 @@ namespace Push
 		/// Return list of optional files that are found.
 		/// </summary>
 		/// <param name="optionalFiles">Optional files</param>
-		/// <returns>Available files in List</returns>
+		/// <returns>Available files in List, with the application's folder before each</returns>
 		public string[] GetAvailableOptionalFiles(string[] optionalFiles)
 		{
 			string pushpath = Application.StartupPath + Path.DirectorySeparatorChar;
@@ -614,7 +610,7 @@ namespace Push
 			{
 				if (File.Exists(pushpath + optionalFiles[i]))
 				{
-					packageList.Add(optionalFiles[i]);
+					packageList.Add(pushpath + optionalFiles[i]);
 				}
 			}
 
@@ -705,8 +701,7 @@ namespace Push
 					case ProgressStrType.PERCENT_COMPLETED:
 					default:
 					{
-						// This division has no zero guard, unlike CurrentProgressPercent.
-						int percentDone = MachinesProcessed * 100 / Task.DestinationMachines.Length;
+						int percentDone = CurrentProgressPercent;
 						strMsg = String.Format(StringTable.GetString("MSG_PROGRESS_PERCENT_COMPLETED"), percentDone);
 						break;
 					}
