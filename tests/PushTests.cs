@@ -203,7 +203,7 @@ namespace Push
 				}
 
 				Assert.Contains("Push task finished.", m.Read("Logs/PushLog.txt.bak"));
-				Assert.Equal(1, Regex.Matches(m.Read("Logs/PushLog.txt"), "Push task started.").Count);
+				Assert.Single(Regex.Matches(m.Read("Logs/PushLog.txt"), "Push task started."));
 			}
 		}
 
