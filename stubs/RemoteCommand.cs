@@ -58,8 +58,9 @@ namespace RemoteCommand
 			Directory.CreateDirectory(destination);
 			foreach (string file in packageFiles.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries))
 			{
-				string target = Path.Combine(destination, Path.GetFileName(LocalPath(file)));
-				File.Copy(LocalPath(file), target, true);
+				string source = LocalPath(file);
+				string target = Path.Combine(destination, Path.GetFileName(source));
+				File.Copy(source, target, true);
 				m_pushedFiles.Add(target);
 			}
 		}
