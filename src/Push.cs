@@ -44,6 +44,7 @@ namespace Push
 		private bool m_bCancelRequested;
 		private ArrayList m_tempFiles;
 		private String m_sPushErrors;
+		private object m_errorLock = new object();
 
 		/// <summary>
 		/// Progress status of each machine
@@ -237,7 +238,7 @@ namespace Push
 		{	
 			PqConfigGenerator.ConfigGenerator oConfig = null;
 
-			System.IAsyncResult iarLast = null;
+			ArrayList iarStarted = new ArrayList();
 			int iGroupCount = 0;
 
 			try
@@ -252,7 +253,6 @@ namespace Push
 					Progress(CurrentProgressStr, CurrentProgressPercent);
 				}
 
-				iarLast = null;
 				CreateMachineGroups();
 				iGroupCount = 0;
 
@@ -281,9 +281,16 @@ namespace Push
 						// sources is set.
 						if (Task.PackageSource.Length > 0)
 						{
+							// The list ends at its first null, so the generated file goes right after
+							// the entries before it.
+							int iSourceCount = Array.IndexOf(Task.PackageSource, null);
+							if (iSourceCount < 0)
+							{
+								iSourceCount = Task.PackageSource.Length;
+							}
 							string[] newPackageSource;
-							newPackageSource = new string[Task.PackageSource.Length + 1];
-							Task.PackageSource.CopyTo(newPackageSource, 0);
+							newPackageSource = new string[iSourceCount + 1];
+							Array.Copy(Task.PackageSource, newPackageSource, iSourceCount);
 
 							Task.PackageSource = newPackageSource;
 							// The generated file goes into the new last slot.
@@ -347,7 +354,7 @@ namespace Push
 							// Each machine runs on a thread-pool thread through the delegate's
 							// BeginInvoke, and the callback calls EndInvoke.
 							IAsyncResult iar = pmd.BeginInvoke(remoteMachine, new AsyncCallback(MachineProcessedCallback),null);
-							iarLast = iar;
+							iarStarted.Add(iar);
 
 							//Check if a thread is free.  If not wait until one is.
 							while (ThreadCount == MaxRemoteThreads)
@@ -355,7 +362,7 @@ namespace Push
 								Thread.Sleep(WAIT_FOR_FREE_THREAD);
 							}
 
-							ThreadCount++;
+							Interlocked.Increment(ref m_threadCount);
 
 							// Wait between Machine Push
 							Thread.Sleep(Task.SinglePushInterval * MILLISECONDS_PER_SECOND);
@@ -373,11 +380,14 @@ namespace Push
 					iGroupCount++;
 				}
 
-				// Only the last started machine is waited for, in one-second slices; earlier
-				// machines may still be running when this returns.
-				while (iarLast != null && iarLast.IsCompleted == false) 
+				// Every started machine is waited for, in one-second slices, so the task ends
+				// after all of them.
+				foreach (IAsyncResult iarMachine in iarStarted)
 				{
-					iarLast.AsyncWaitHandle.WaitOne(MILLISECONDS_PER_SECOND, false);
+					while (iarMachine.IsCompleted == false) 
+					{
+						iarMachine.AsyncWaitHandle.WaitOne(MILLISECONDS_PER_SECOND, false);
+					}
 				}
 
 			}
@@ -458,8 +468,8 @@ namespace Push
 			{
 				// This runs whether the machine succeeded or failed, so progress still advances
 				// when a machine fails.
-				MachinesProcessed++;
-				ThreadCount--;
+				Interlocked.Increment(ref m_machinesProcessed);
+				Interlocked.Decrement(ref m_threadCount);
 
 				if (Progress != null)
 				{
@@ -551,14 +561,17 @@ namespace Push
 			{
 				if (type == ePQ_NOTIFY_TYPE.NOTIFY_TYPE_ERROR)
 				{
-					// Every error logged from any thread counts toward ErrorCount, and the count
-					// is updated without locking.
-					ErrorCount++;
-					if ((PushErrors != null) && (PushErrors.Length > 0))
+					// Every error logged from any thread counts toward ErrorCount, under a lock
+					// so that no count or message is lost.
+					lock (m_errorLock)
 					{
-						PushErrors += Environment.NewLine;
+						ErrorCount++;
+						if ((PushErrors != null) && (PushErrors.Length > 0))
+						{
+							PushErrors += Environment.NewLine;
+						}
+						PushErrors += msg;
 					}
-					PushErrors += msg;
 				}
 				
 				// Logging is skipped when no file name is set; the error count and PushErrors

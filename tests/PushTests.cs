@@ -66,10 +66,24 @@ namespace Push
 				PushTask task = m.Task(Record + "ls > ../files.txt\n", new[] { "setup.sh one", null, "setup.sh two" }, "a");
 				task.PackageSource = new[] { task.PackageSource[0], null, Path.Combine(m.Root, "extra.txt") };
 				task.Arguments = new[] { new Argument("x", false), null, new Argument("y", false) };
+				File.WriteAllText(Path.Combine(m.Root, "settings"), "");
+				task.ConfigVariableFile = task.RemoteConfigFile = Path.Combine(m.Root, "settings");
 				m.Run(new Push(task));
 
 				Assert.Equal("one x\n", m.Read("machines/a/ran.txt"));
-				Assert.Equal("setup.sh\n", m.Read("machines/a/files.txt"));
+				Assert.Equal("PushTask.generated.script.0.\nsetup.sh\n", m.Read("machines/a/files.txt"));
+			}
+		}
+
+		[Fact]
+		public void Apply_WaitsForEveryMachineItStarted()
+		{
+			using (Machines m = new Machines("slow", "fast"))
+			{
+				File.WriteAllText(Path.Combine(m.Root, "machines/slow/fail"), "");
+				m.Run(new Push(m.Task("if [ -e ../fail ]; then sleep 2; exit 3; fi\n", Setup, "slow", "fast")));
+
+				Assert.Contains("1 error(s) with 2 machine(s) processed.", m.Read("PushLog.txt"));
 			}
 		}
 

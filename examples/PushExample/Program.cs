@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Xml.Serialization;
 
 namespace Push
@@ -34,11 +33,6 @@ namespace Push
 			Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e) { e.Cancel = true; push.Cancel(); };
 
 			push.Apply();
-			// Apply returns when the last machine started has ended; others may still run.
-			while (Push.ThreadCount > 0)
-			{
-				Thread.Sleep(100);
-			}
 			Console.WriteLine("errors: {0}", push.ErrorCount);
 			Console.WriteLine(push.PushErrors);
 			return push.ErrorCount == 0 ? 0 : 1;
