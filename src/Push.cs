@@ -267,11 +267,10 @@ namespace Push
 					// do a generate on this config file for this group.
 					if (Task.ConfigVariableFile != null && Task.ConfigVariableFile != "")
 					{
-						string generatedFileName;
 						// The group index makes each generated file name unique, so a group's file
 						// does not overwrite another group's. For example, group 2 gets
 						// "PushTask.generated.script.2.".
-						generatedFileName = "PushTask.generated.script." + iGroupCount.ToString() + ".";
+						string generatedFileName = "PushTask.generated.script." + iGroupCount.ToString() + ".";
 						string fullGeneratedFileName = Environment.GetEnvironmentVariable("TEMP")+"\\"+ generatedFileName;
 
 						oConfig.Generate(fullGeneratedFileName);
@@ -288,8 +287,7 @@ namespace Push
 							{
 								iSourceCount = Task.PackageSource.Length;
 							}
-							string[] newPackageSource;
-							newPackageSource = new string[iSourceCount + 1];
+							string[] newPackageSource = new string[iSourceCount + 1];
 							Array.Copy(Task.PackageSource, newPackageSource, iSourceCount);
 
 							Task.PackageSource = newPackageSource;
@@ -314,9 +312,8 @@ namespace Push
 					// Create file list out of group files.
 					FileList = CreateDelimitedList((string[])packagefiles.ToArray(typeof(string)), ',');
 
-					string[] machines =  (string[])group;
 					// Start up a thread for each machine in the group.
-					foreach (string groupMachine in machines)
+					foreach (string groupMachine in group)
 					{
 						if (CancelRequested)
 						{
