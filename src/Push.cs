@@ -412,7 +412,7 @@ namespace Push
 
 		private void Execute(RemoteCmdClass r)
 		{
-			bool state = false;
+			bool bPackageDeleted = false;
 			
 			try
 			{
@@ -430,7 +430,7 @@ namespace Push
 				UpdateMachineStatus(r.machineName, Push.ProgressStatus.COMPLETED);
 
 				r.DeletePackage();
-				state = true;
+				bPackageDeleted = true;
 
 				// Reboot only when all goes well with push
 				if (Task.RebootOnFinish && ErrorCount == 0)
@@ -450,7 +450,7 @@ namespace Push
 
 				// The package is deleted only if the failure happened before the normal delete
 				// completed.
-				if (state == false)
+				if (bPackageDeleted == false)
 				{
 					try
 					{
